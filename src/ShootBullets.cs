@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Mirror;
+
+public class ShootBullets : NetworkBehaviour
+{
+    public bool isArmed;
+    [SerializeField]
+    private Transform gunHolster;
+    [SerializeField]
+    private GameObject bulletPrefab;
+    [SerializeField]
+    private float timeSinceLastShot;
+    public int activeGunNbr;
+    public List<Gun> guns;
+    private bool reloading;
+    private float reloadTimer;
+
+    public void IsArmed(bool status){
+        if (!status)
+        {
+            gameObject.GetComponent<HealthDisplay>().ammoText.text = 0 + " | " + 0;
+        }
+        isArmed = status;
+    }
+
+    void Start()
+    {
+        _ = gameObject.GetComponent<HealthDisplay>();
+    }
+
+    // Update is called once per frame
+
+    void Update()
+    {
+        if (reloading)
+        {
+            reloadTimer -= Time.deltaTime;
+            if (reloadTimer <= 0)
+            {                
+                _ = gameObject.GetComponent<HealthDisplay>();
+                reloading = false;
+            }
+        }
+        if (isLocalPlayer && Input.GetKeyDown(KeyCode.R))
+        {
+            Reload();
+        }
+        timeSinceLastShot += Time.deltaTime;
+        if (isLocalPlayer && Input.GetMouseButton(0) && !reloading && isArmed)
+        {
+            timeSinceLastShot = 0;
+            LocalShoot();
+            Reload();
+        }
+    }
+
+    [Command]
+    private void CmdShoot(List<Quaternion> rotation)
+    {
+        RpcShoot(rotation);
+    }
+
+    [Command(requiresAuthority = false)]
+    private void CmdChangeWeapon(int weaponNbr)
+    {
+        isArmed = true;
+        RpcChangeWeapon(weaponNbr);
+    }
+
+    [Client]
+    private void Reload()
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogWarning("[Client] function 'System.Void ShootBullets::Reload()' called when client was not active");
+            return;
+        }
+        reloading = true;
+        reloadTimer = guns[activeGunNbr].reloadTime;
+    }
+
+      //Client because only the client accesses the HealthDisplay
+      [Client]
+    public void LocalChangeWeapon(int weaponNbr)
+    {
+        
+        if (!NetworkClient.active)
+        {
+            Debug.LogWarning("[Client] function 'System.Void ShootBullets::LocalChangeWeapon(System.Int32)' called when client was not active");
+            return;
+        }
+        isArmed = true;
+        guns[activeGunNbr].gameObject.SetActive(value: false);
+        activeGunNbr = weaponNbr;
+        guns[activeGunNbr].gameObject.SetActive(value: true);
+        timeSinceLastShot += 2f;
+        _ = gameObject.GetComponent<HealthDisplay>();
+        CmdChangeWeapon(weaponNbr);
+    }
+
+    //Client because only client accesses the HealthDisplay
+    [Client]
+    private void LocalShoot()
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogWarning("[Client] function 'System.Void ShootBullets::LocalShoot()' called when client was not active");
+            return;
+        }
+        List<Quaternion> list = new List<Quaternion>();
+        _ = gameObject.GetComponent<HealthDisplay>();
+        CmdShoot(list);
+    }
+
+    [ClientRpc]
+    private void RpcChangeWeapon(int weaponNbr)
+    {
+        isArmed = true;
+        guns[activeGunNbr].gameObject.SetActive(value: false);
+        activeGunNbr = weaponNbr;
+        guns[activeGunNbr].gameObject.SetActive(value: true);
+    }
+
+    [ClientRpc]
+    private void RpcShoot(List<Quaternion> rotations)
+    {
+        if (isLocalPlayer)
+        {
+            return;
+        }
+    }
+}
