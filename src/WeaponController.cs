@@ -1,6 +1,5 @@
 using Mirror;
 using System.Collections.Generic;
-using TMPro;
 using UnityEngine;
 
 public class WeaponController : NetworkBehaviour

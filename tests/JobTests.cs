@@ -1,0 +1,44 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// The engine's loop and the host are static, as in one game process, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// One test a job of the game (shared/jobs.md) in the start's own scene, then the branches the jobs rest on.
+public class JobTests
+{
+    readonly MyNetworkManager manager = Program.BuildScene();
+    readonly WeaponController player;
+    readonly HealthDisplay hud;
+
+    public JobTests()
+    {
+        manager.StartHost();
+        Program.Play("");
+        player = Object.FindObjectsOfType<WeaponController>().Single(p => p.isLocalPlayer);
+        hud = player.GetComponent<HealthDisplay>();
+    }
+
+    internal static int Count<T>() => Object.FindObjectsOfType<T>().Length;
+
+    internal static void Near(Vector3 expected, Vector3 actual)
+    {
+        Assert.Equal(expected.x, actual.x, 0.01);
+        Assert.Equal(expected.y, actual.y, 0.01);
+        Assert.Equal(expected.z, actual.z, 0.01);
+    }
+
+    [Fact]
+    public void HostSpawnsLocalPlayerWithCameraAndHud()
+    {
+        Near(player.transform.position + new Vector3(0, 0.6f, 0), Camera.main.transform.position);
+        Assert.False(Camera.main.orthographic);
+        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+        Assert.Equal("10 | 10", hud.hpText.text);
+        Assert.Equal("0 | 0", hud.ammoText.text);
+    }
+}
