@@ -134,7 +134,7 @@ public static class Program
         Object.Instantiate(weapons.gunsToPickUp[1], new Vector3(0, 1, -3), Quaternion.identity);
         Enemy(Box("Target", new Vector3(0, 1, 12), new Vector3(1, 2, 1)));
         Set(Child(null, "Spawner", new Vector3(0, 1, 30)).AddComponent<SpawnEnemies>(), "enemyPrefab", Engine.Prefab(Enemy(Box("Enemy", Vector3.zero, new Vector3(1, 2, 1)))));
-        Box("Danger", new Vector3(5, 1, 0), new Vector3(2, 2, 2), trigger: true).AddComponent<Danger>();
+        Box("Danger", new Vector3(5, 1, 0), new Vector3(2, 2, 2), trigger: true).AddComponent<Danger>().damage = 4;
         return manager;
     }
 

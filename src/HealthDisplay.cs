@@ -30,5 +30,6 @@ public class HealthDisplay : NetworkBehaviour
     /// </summary>
     public void HandleHealthUpdated(int currentHealth, int maxHealth)
     {
+        healthBarImage.fillAmount = (float)currentHealth / maxHealth;
     }
 }

@@ -38,6 +38,7 @@ public class MyNetworkPlayer : NetworkBehaviour
         {
             return;
         }
+        CmdMove();
         Fire();
     }
 
@@ -89,8 +90,8 @@ public class MyNetworkPlayer : NetworkBehaviour
     }
 
     /// <summary>
-    /// Not a Command and not called from Update here, so this movement does not run as the code
-    /// stands.
+    /// Not a Command; Update calls it for the player with authority, so the movement runs on the
+    /// owner.
     /// </summary>
     private void CmdMove()
     {

@@ -130,6 +130,7 @@ public class ReceiveDamage : NetworkBehaviour
         if (GetComponent<HealthDisplay>())
         {
             gameObject.GetComponent<HealthDisplay>().hpText.text = currentHealth + " | " + maxHealth;
+            gameObject.GetComponent<HealthDisplay>().HandleHealthUpdated(currentHealth, maxHealth);
         }
     }
 

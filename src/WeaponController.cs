@@ -170,6 +170,7 @@ public class WeaponController : NetworkBehaviour
 		{
 			GameObject bullet = Instantiate(guns[activeGunNbr].bulletPrefab, guns[activeGunNbr].bulletSpawnPoints[i].transform.position, Quaternion.identity);
 			bullet.transform.rotation = guns[activeGunNbr].bulletSpawnPoints[i].transform.rotation;
+			bullet.GetComponent<Bullet>().damage = (int)guns[activeGunNbr].damage;
 			rotations.Add(guns[activeGunNbr].bulletSpawnPoints[i].transform.rotation);
 			Destroy(bullet, 5f);
 		}

@@ -41,4 +41,34 @@ public class JobTests
         Assert.Equal("10 | 10", hud.hpText.text);
         Assert.Equal("0 | 0", hud.ammoText.text);
     }
+
+    [Fact]
+    public void HeldButtonFiresEveryBarrelAtGunRateUntilEmptyAndReloadWaits()
+    {
+        Program.Play("20 S");
+        Program.Play("F");
+        Assert.Equal("4 | 4", hud.ammoText.text);
+        // The shotgun: three barrels, 0.45 s between shots, damage 2, magazine 4, reload 1 s.
+        Program.Play("50 Mouse0");
+        Assert.Equal("1 | 4", hud.ammoText.text);
+        Assert.Equal(9, Count<Bullet>());
+        Assert.All(Object.FindObjectsOfType<Bullet>(), b => Assert.Equal(2, b.damage));
+        Program.Play("50 Mouse0");
+        Assert.Equal("0 | 4", hud.ammoText.text);
+        Assert.Equal(12, Count<Bullet>());
+        Program.Play("R");
+        Assert.Equal("4 | 4", hud.ammoText.text);
+        Program.Play("45 Mouse0");
+        Assert.Equal("4 | 4", hud.ammoText.text);
+        Program.Play("10 Mouse0");
+        Assert.Equal("3 | 4", hud.ammoText.text);
+    }
+
+    [Fact]
+    public void EnteringDangerZoneLowersHpAndBar()
+    {
+        Program.Play("35 D");
+        Assert.Equal("6 | 10", hud.hpText.text);
+        Assert.Equal(0.6, hud.healthBarImage.fillAmount, 0.001);
+    }
 }

@@ -42,6 +42,8 @@ namespace FirstGearGames.Mirrors.SyncingProjectiles
         {
             double delay = NetworkTime.time - networkTime;
             Instantiate(_projectilePrefab, position, Quaternion.identity).Initialize((float)delay);
+
+            RpcFire(position, networkTime);
         }
 
         [ClientRpc]

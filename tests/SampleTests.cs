@@ -1,0 +1,66 @@
+using System.Linq;
+using System.Reflection;
+using Mirror;
+using UnityEngine;
+using Xunit;
+using static JobTests;
+using Object = UnityEngine.Object;
+using SamplePlayer = FirstGearGames.Mirrors.SyncingProjectiles.Player;
+using SampleProjectile = FirstGearGames.Mirrors.SyncingProjectiles.Projectile;
+
+// Scenes of a few objects, built as the start builds its own, for the players that its scene does not use.
+public class SampleTests
+{
+    static MyNetworkManager Host(GameObject playerPrefab)
+    {
+        var manager = new GameObject("NetworkManager").AddComponent<MyNetworkManager>();
+        manager.playerPrefab = Engine.Prefab(playerPrefab);
+        manager.StartHost();
+        return manager;
+    }
+
+    static MyNetworkManager HostProjectileSample()
+    {
+        Engine.Reset();
+        var projectile = new GameObject("Projectile").AddComponent<SampleProjectile>();
+        Engine.Prefab(projectile.gameObject);
+        var player = new GameObject("Player");
+        Program.Set(player.AddComponent<SamplePlayer>(), "_projectilePrefab", projectile);
+        return Host(player);
+    }
+
+    [Fact]
+    public void ShotFromPlayerNotOwnedReachesServerAndOtherClients()
+    {
+        var manager = HostProjectileSample();
+        var other = Object.Instantiate(manager.playerPrefab, Vector3.zero, Quaternion.identity);
+        NetworkServer.Spawn(other);
+        typeof(SamplePlayer).GetMethod("CmdFire", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(other.GetComponent<SamplePlayer>(), new object[] { Vector3.zero, NetworkTime.time - 0.1 });
+        Assert.Equal(2, Count<SampleProjectile>());
+    }
+
+    [Fact]
+    public void MyNetworkPlayerWalksOnWAndClickFiresOneBullet()
+    {
+        Engine.Reset();
+        Program.Box("Ground", new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100)).layer = Program.GroundLayer;
+        var bullet = new GameObject("Bullet");
+        bullet.AddComponent<Rigidbody>();
+        Engine.Prefab(bullet);
+        var player = new GameObject("Player");
+        player.transform.localPosition = new Vector3(0, 1, 0);
+        var controller = player.AddComponent<CharacterController>();
+        controller.size = new Vector3(1, 2, 1);
+        var move = player.AddComponent<MyNetworkPlayer>();
+        Program.Set(move, "controller", controller);
+        Program.Set(move, "playerBody", Program.Child(player, "Head", new Vector3(0, 0.6f, 0)).transform);
+        Program.Set(move, "bulletPrefab", bullet.AddComponent<Bullet>());
+        move.groundCheck = Program.Child(player, "GroundCheck", new Vector3(0, -1, 0)).transform;
+        move.groundMask = 1 << Program.GroundLayer;
+        Host(player);
+        Program.Play("25 W");
+        Near(new Vector3(0, 1, 25 * 12 * Program.Step), Object.FindObjectsOfType<MyNetworkPlayer>().Single().transform.position);
+        Program.Play("Mouse0");
+        Assert.Equal(1, Count<Bullet>());
+    }
+}
