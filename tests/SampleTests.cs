@@ -30,6 +30,18 @@ public class SampleTests
     }
 
     [Fact]
+    public void ClickFiresOneProjectileThatRisesAndExpires()
+    {
+        HostProjectileSample();
+        Program.Play("Mouse0");
+        var shot = Object.FindObjectsOfType<SampleProjectile>().Single();
+        Program.Play("50");
+        Assert.Equal(7, shot.transform.position.y, 0.01);
+        Program.Play("210");
+        Assert.True(shot == null);
+    }
+
+    [Fact]
     public void ShotFromPlayerNotOwnedReachesServerAndOtherClients()
     {
         var manager = HostProjectileSample();
