@@ -113,7 +113,11 @@ namespace Mirror
         // After each frame's updates, a changed [SyncVar] calls its hook with the old and the new value.
         internal override void AfterUpdate()
         {
-            var fields = spawned ? SyncVars() : new FieldInfo[0];
+            if (!spawned)
+            {
+                return;
+            }
+            var fields = SyncVars();
             for (int i = 0; i < fields.Length; i++)
             {
                 var (old, now) = (synced[i], fields[i].GetValue(this));
