@@ -57,7 +57,7 @@ public class MyNetworkPlayer : NetworkBehaviour
         // A host skips the local copy because CmdFire runs on it directly and already makes one.
         if (!isServer)
         {
-            Instantiate(bulletPrefab, transform.position, Quaternion.identity);
+            Instantiate(bulletPrefab, transform.position, transform.rotation);
         }
 
         // The client's network time is sent so the server can tell how long the shot was in
@@ -71,7 +71,9 @@ public class MyNetworkPlayer : NetworkBehaviour
         // timePassed is the delay between the client firing and the server receiving the command.
         float timePassed = (float)(NetworkTime.time - networkTime);
         // This instance exists only on the server; it is not spawned with NetworkServer.Spawn.
-        var bullet = Instantiate(bulletPrefab, position, Quaternion.identity);
+        var bullet = Instantiate(bulletPrefab, position, transform.rotation);
+        // Only the host's own shot deals damage here; a client's shot hits with its own copy.
+        bullet.isLocal = isLocalPlayer;
 
         RpcFire(position, networkTime);
     }
@@ -86,7 +88,8 @@ public class MyNetworkPlayer : NetworkBehaviour
         }
 
         float timePassed = (float)(NetworkTime.time - networkTime);
-        var bullet = Instantiate(bulletPrefab, position, Quaternion.identity);
+        var bullet = Instantiate(bulletPrefab, position, transform.rotation);
+        bullet.isLocal = false;
     }
 
     /// <summary>

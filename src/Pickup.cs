@@ -13,6 +13,10 @@ public class Pickup : NetworkBehaviour
     // Update is called once per frame
     void Update()
     {
+        if (!isLocalPlayer)
+        {
+            return;
+        }
         // canPickup is set but never read, so holding F does not stop further pickups.
         if(Input.GetKeyDown(KeyCode.F) && inRange && gunToPickUp != null)
         {
@@ -45,8 +49,10 @@ public class Pickup : NetworkBehaviour
 
     private void OnTriggerExit(Collider other)
     {
-        // Leaving any trigger clears the range flag, even a collider that is not a gun.
-        inRange = false;
+        if (other.gameObject.GetComponent<GunPickup>() == gunToPickUp)
+        {
+            inRange = false;
+        }
     }
 
     [Client]

@@ -13,13 +13,11 @@ public class PlayerFire : NetworkBehaviour
     [Server]
     void Update()
     {
-        if (Input.GetMouseButtonDown(0))
+        if (Input.GetMouseButtonDown(0) && Time.time - lastFireTime >= fireRate)
         {
             SpawnBullet();
+            lastFireTime = Time.time;
         }
-
-        // Updated every frame rather than per shot, so fireRate does nothing.
-        lastFireTime = Time.time;
     }
 
     [Server]

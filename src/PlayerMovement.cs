@@ -28,9 +28,9 @@ public class PlayerMovement : NetworkBehaviour
     [SerializeField] private GameObject camPos;
 
     /// <summary>
-    /// As a Command this runs on the server, where isLocalPlayer and Input are the server's own.
+    /// Not a Command; it runs on each client, and only the local player moves, from that client's
+    /// own input.
     /// </summary>
-    [Command]
     private void CmdMove()
     {
         if (isLocalPlayer && controller != null)
@@ -75,7 +75,7 @@ public class PlayerMovement : NetworkBehaviour
     [ClientCallback]
     private void Update()
     {
-        // Sends the command every frame the client runs.
+        // Moves the local player every frame the client runs.
         CmdMove();
     }
 }

@@ -134,7 +134,7 @@ public class ReceiveDamage : NetworkBehaviour
         }
     }
 
-    [Server]
+    [Command(requiresAuthority = false)]
     private void KillPlayer()
     {
         if (!NetworkServer.active)

@@ -27,7 +27,10 @@ public class WeaponController : NetworkBehaviour
 
     private void OnTriggerExit(Collider other)
     {
-		inRange = false;
+		if (other.gameObject.GetComponent<GunPickup>() == gunToPickUp)
+		{
+			inRange = false;
+		}
     }
 
     void Start()
@@ -105,6 +108,7 @@ public class WeaponController : NetworkBehaviour
 			return;
 
 		isArmed = true;
+		activeGunNbr = weaponNbr;
 		Destroy(gunToPickUp);
 		RpcEquipWeapon(weaponNbr);
     }

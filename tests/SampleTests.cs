@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Mirror;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static JobTests;
 using Object = UnityEngine.Object;
@@ -52,7 +54,7 @@ public class SampleTests
     }
 
     [Fact]
-    public void MyNetworkPlayerWalksOnWAndClickFiresOneBullet()
+    public void MyNetworkPlayerWalksOnWAndClickFiresOneBulletWhereItFacesAndCopiesDealNoDamage()
     {
         Engine.Reset();
         Program.Box("Ground", new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100)).layer = Program.GroundLayer;
@@ -72,7 +74,33 @@ public class SampleTests
         Host(player);
         Program.Play("25 W");
         Near(new Vector3(0, 1, 25 * 12 * Program.Step), Object.FindObjectsOfType<MyNetworkPlayer>().Single().transform.position);
+        Program.Play("MouseX=45");
         Program.Play("Mouse0");
-        Assert.Equal(1, Count<Bullet>());
+        Near(Vector3.right, Object.FindObjectsOfType<Bullet>().Single().transform.forward);
+        var other = Object.Instantiate(player, Vector3.zero, Quaternion.identity);
+        NetworkServer.Spawn(other);
+        typeof(MyNetworkPlayer).GetMethod("CmdFire", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(other.GetComponent<MyNetworkPlayer>(), new object[] { Vector3.zero, NetworkTime.time });
+        Assert.Equal(3, Count<Bullet>());
+        Assert.Single(Object.FindObjectsOfType<Bullet>(), b => b.isLocal);
+    }
+
+    [Fact]
+    public void PickupDropsOnGForTheLocalPlayerAlone()
+    {
+        Engine.Reset();
+        var player = new GameObject("Player");
+        var shoot = player.AddComponent<ShootBullets>();
+        shoot.guns = new List<Gun> { Program.Child(player, "Pistol", Vector3.zero).AddComponent<Gun>() };
+        shoot.isArmed = true;
+        player.AddComponent<HealthDisplay>().ammoText = Program.Child(player, "AmmoText", Vector3.zero).AddComponent<Text>();
+        var pickup = player.AddComponent<Pickup>();
+        var gunPickup = new GameObject("PistolPickup");
+        gunPickup.AddComponent<Rigidbody>();
+        pickup.gunsToPickUp = new List<GunPickup> { gunPickup.AddComponent<GunPickup>() };
+        Engine.Prefab(gunPickup);
+        pickup.throwPoint = Program.Child(player, "ThrowPoint", new Vector3(0, 0, 1.5f)).transform;
+        NetworkServer.Spawn(Object.Instantiate(Host(player).playerPrefab, Vector3.zero, Quaternion.identity));
+        Program.Play("G");
+        Assert.Equal(1, Count<GunPickup>());
     }
 }
