@@ -21,6 +21,14 @@ public class SampleTests
         return manager;
     }
 
+    // A player that the host does not own, as another client's player stands on the host.
+    static GameObject SpawnNotOwned(GameObject playerPrefab)
+    {
+        var other = Object.Instantiate(playerPrefab, Vector3.zero, Quaternion.identity);
+        NetworkServer.Spawn(other);
+        return other;
+    }
+
     static MyNetworkManager HostProjectileSample()
     {
         Engine.Reset();
@@ -47,8 +55,7 @@ public class SampleTests
     public void ShotFromPlayerNotOwnedReachesServerAndOtherClients()
     {
         var manager = HostProjectileSample();
-        var other = Object.Instantiate(manager.playerPrefab, Vector3.zero, Quaternion.identity);
-        NetworkServer.Spawn(other);
+        var other = SpawnNotOwned(manager.playerPrefab);
         typeof(SamplePlayer).GetMethod("CmdFire", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(other.GetComponent<SamplePlayer>(), new object[] { Vector3.zero, NetworkTime.time - 0.1 });
         Assert.Equal(2, Count<SampleProjectile>());
     }
@@ -77,8 +84,7 @@ public class SampleTests
         Program.Play("MouseX=45");
         Program.Play("Mouse0");
         Near(Vector3.right, Object.FindObjectsOfType<Bullet>().Single().transform.forward);
-        var other = Object.Instantiate(player, Vector3.zero, Quaternion.identity);
-        NetworkServer.Spawn(other);
+        var other = SpawnNotOwned(player);
         typeof(MyNetworkPlayer).GetMethod("CmdFire", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(other.GetComponent<MyNetworkPlayer>(), new object[] { Vector3.zero, NetworkTime.time });
         Assert.Equal(3, Count<Bullet>());
         Assert.Single(Object.FindObjectsOfType<Bullet>(), b => b.isLocal);
@@ -99,7 +105,8 @@ public class SampleTests
         pickup.gunsToPickUp = new List<GunPickup> { gunPickup.AddComponent<GunPickup>() };
         Engine.Prefab(gunPickup);
         pickup.throwPoint = Program.Child(player, "ThrowPoint", new Vector3(0, 0, 1.5f)).transform;
-        NetworkServer.Spawn(Object.Instantiate(Host(player).playerPrefab, Vector3.zero, Quaternion.identity));
+        Host(player);
+        SpawnNotOwned(player);
         Program.Play("G");
         Assert.Equal(1, Count<GunPickup>());
     }
