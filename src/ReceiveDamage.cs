@@ -23,11 +23,6 @@ public class ReceiveDamage : NetworkBehaviour
     [Client]
     private void Start()
     {
-        if (!NetworkClient.active)
-        {
-            Debug.LogWarning("[Client] function 'System.Void ReceiveDamage::Start()' called when client was not active");
-            return;
-        }
         currentHealth = maxHealth;
         if (GetComponent<HealthDisplay>())
         {
@@ -137,13 +132,6 @@ public class ReceiveDamage : NetworkBehaviour
     [Command(requiresAuthority = false)]
     private void KillPlayer()
     {
-        if (!NetworkServer.active)
-        {
-            Debug.LogWarning("[Server] function 'System.Void ReceiveDamage::KillPlayer()' called when server was not active");
-        }
-        else
-        {
-            Destroy(gameObject);
-        }
+        Destroy(gameObject);
     }
 }

@@ -72,11 +72,6 @@ public class ShootBullets : NetworkBehaviour
     [Client]
     private void Reload()
     {
-        if (!NetworkClient.active)
-        {
-            Debug.LogWarning("[Client] function 'System.Void ShootBullets::Reload()' called when client was not active");
-            return;
-        }
         reloading = true;
         reloadTimer = guns[activeGunNbr].reloadTime;
     }
@@ -85,12 +80,6 @@ public class ShootBullets : NetworkBehaviour
       [Client]
     public void LocalChangeWeapon(int weaponNbr)
     {
-        
-        if (!NetworkClient.active)
-        {
-            Debug.LogWarning("[Client] function 'System.Void ShootBullets::LocalChangeWeapon(System.Int32)' called when client was not active");
-            return;
-        }
         isArmed = true;
         guns[activeGunNbr].gameObject.SetActive(value: false);
         activeGunNbr = weaponNbr;
@@ -104,11 +93,6 @@ public class ShootBullets : NetworkBehaviour
     [Client]
     private void LocalShoot()
     {
-        if (!NetworkClient.active)
-        {
-            Debug.LogWarning("[Client] function 'System.Void ShootBullets::LocalShoot()' called when client was not active");
-            return;
-        }
         List<Quaternion> list = new List<Quaternion>();
         _ = gameObject.GetComponent<HealthDisplay>();
         CmdShoot(list);
