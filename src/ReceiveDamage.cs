@@ -31,14 +31,14 @@ public class ReceiveDamage : NetworkBehaviour
         initialPosition = transform.position;
         if (gameObject.GetComponent<HealthDisplay>() && isLocalPlayer)
         {
-            gameObject.GetComponent<HealthDisplay>().UIParent.gameObject.SetActive(value: true);
+            gameObject.GetComponent<HealthDisplay>().UIParent.SetActive(true);
         }
     }
 
     private void Respawn()
     {
         GetComponent<WeaponController>().DropWeapon();
-        if (base.isServer)
+        if (isServer)
         {
             RpcRespawn();
         }

@@ -27,7 +27,6 @@ public class ShootBullets : NetworkBehaviour
 
     void Start()
     {
-        _ = gameObject.GetComponent<HealthDisplay>();
     }
 
     // Update is called once per frame
@@ -39,7 +38,6 @@ public class ShootBullets : NetworkBehaviour
             reloadTimer -= Time.deltaTime;
             if (reloadTimer <= 0)
             {                
-                _ = gameObject.GetComponent<HealthDisplay>();
                 reloading = false;
             }
         }
@@ -76,35 +74,30 @@ public class ShootBullets : NetworkBehaviour
         reloadTimer = guns[activeGunNbr].reloadTime;
     }
 
-      //Client because only the client accesses the HealthDisplay
-      [Client]
+    [Client]
     public void LocalChangeWeapon(int weaponNbr)
     {
         isArmed = true;
-        guns[activeGunNbr].gameObject.SetActive(value: false);
+        guns[activeGunNbr].gameObject.SetActive(false);
         activeGunNbr = weaponNbr;
-        guns[activeGunNbr].gameObject.SetActive(value: true);
+        guns[activeGunNbr].gameObject.SetActive(true);
         timeSinceLastShot += 2f;
-        _ = gameObject.GetComponent<HealthDisplay>();
         CmdChangeWeapon(weaponNbr);
     }
 
-    //Client because only client accesses the HealthDisplay
     [Client]
     private void LocalShoot()
     {
-        List<Quaternion> list = new List<Quaternion>();
-        _ = gameObject.GetComponent<HealthDisplay>();
-        CmdShoot(list);
+        CmdShoot(new List<Quaternion>());
     }
 
     [ClientRpc]
     private void RpcChangeWeapon(int weaponNbr)
     {
         isArmed = true;
-        guns[activeGunNbr].gameObject.SetActive(value: false);
+        guns[activeGunNbr].gameObject.SetActive(false);
         activeGunNbr = weaponNbr;
-        guns[activeGunNbr].gameObject.SetActive(value: true);
+        guns[activeGunNbr].gameObject.SetActive(true);
     }
 
     [ClientRpc]

@@ -20,8 +20,8 @@ public class SpawnEnemies : NetworkBehaviour
     {
 
         Vector3 location = new Vector3(transform.position.x + Random.Range(-4.0f, 4.0f), transform.position.y, transform.position.z + Random.Range(-4.0f, 4.0f));
-        GameObject gameObject = Instantiate(enemyPrefab, location, Quaternion.identity);
-        NetworkServer.Spawn(gameObject, null);
-        Destroy(gameObject, 10);
+        GameObject enemy = Instantiate(enemyPrefab, location, Quaternion.identity);
+        NetworkServer.Spawn(enemy);
+        Destroy(enemy, 10);
     }
 }
