@@ -38,7 +38,7 @@ public class MyNetworkPlayer : NetworkBehaviour
         {
             return;
         }
-        CmdMove();
+        Move();
         Fire();
     }
 
@@ -93,10 +93,9 @@ public class MyNetworkPlayer : NetworkBehaviour
     }
 
     /// <summary>
-    /// Not a Command; Update calls it for the player with authority, so the movement runs on the
-    /// owner.
+    /// Update calls it for the player with authority, so the movement runs on the owner.
     /// </summary>
-    private void CmdMove()
+    private void Move()
     {
         if (isLocalPlayer && controller != null)
         {

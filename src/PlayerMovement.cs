@@ -28,10 +28,9 @@ public class PlayerMovement : NetworkBehaviour
     [SerializeField] private GameObject camPos;
 
     /// <summary>
-    /// Not a Command; it runs on each client, and only the local player moves, from that client's
-    /// own input.
+    /// Runs on each client, and only the local player moves, from that client's own input.
     /// </summary>
-    private void CmdMove()
+    private void Move()
     {
         if (isLocalPlayer && controller != null)
         {
@@ -76,6 +75,6 @@ public class PlayerMovement : NetworkBehaviour
     private void Update()
     {
         // Moves the local player every frame the client runs.
-        CmdMove();
+        Move();
     }
 }

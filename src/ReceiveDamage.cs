@@ -57,10 +57,10 @@ public class ReceiveDamage : NetworkBehaviour
     [ClientRpc]
     private void RpcRespawn()
     {
-        CharacterController component = GetComponent<CharacterController>();
-        component.enabled = false;
-        component.transform.position = initialPosition;
-        component.enabled = true;
+        CharacterController controller = GetComponent<CharacterController>();
+        controller.enabled = false;
+        controller.transform.position = initialPosition;
+        controller.enabled = true;
     }
 
     //Command because client can only change its own currentHealth
