@@ -25,10 +25,6 @@ public class ShootBullets : NetworkBehaviour
         isArmed = status;
     }
 
-    void Start()
-    {
-    }
-
     // Update is called once per frame
 
     void Update()
